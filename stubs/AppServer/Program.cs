@@ -24,7 +24,7 @@ namespace AppServer
                 operacion.Behaviors.Add(new Formato(operacion));
             }
             host.Open();
-            host.ChannelDispatchers[0].ErrorHandlers.Add(new Errores());
+            ((ChannelDispatcher)host.ChannelDispatchers[0]).ErrorHandlers.Add(new Errores());
             Console.WriteLine("AppServer escuchando en " + punto.Address);
             while (Console.ReadLine() != null)
             {
