@@ -84,17 +84,9 @@ namespace KNmRdepcBD
                 return data_return;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException te)
             {
-                InicializaServer();
-                Object data_return;
-                data_return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data_return == null)
-                {
-                    return DBNull.Value;
-                }
-
-                return data_return;
+                throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + this.Message);
             }
             catch (Exception ex)
             {
@@ -300,6 +292,10 @@ namespace KNmRdepcBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = (new ServiceWrapper<KNmRdepcBD.ServiceReference.IKNmRdepcWCF>(valueA, valueB)).Channel;
         }
 
@@ -324,13 +320,13 @@ namespace KNmRdepcBD
             {
                 p_data_out = 0 ;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException te2)
             {
                 p_data_out = 0;
                 p_txtError = te2.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -525,14 +521,9 @@ namespace KNmRdepcBD
                 pDataOUT = data;
                 return retorno;
             }
-            catch (TimeoutException)
+            catch (TimeoutException te)
             {
-                InicializaServer();
-                object[] newpDataIN2 = (object[])pDataIN;
-                object[] data;
-                int retorno = com.EjecutarSQL(newpDataIN2, out data, out pStError);
-                pDataOUT = data;
-                return retorno;
+                throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {

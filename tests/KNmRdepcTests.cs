@@ -1,5 +1,9 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
 using KNmRdepcBD;
 using Xunit;
 
@@ -7,6 +11,9 @@ public class KNmRdepcTests : IClassFixture<Servidor>
 {
     private readonly Servidor servidor;
     private object owner;
+
+    // Una instrucción que ocupa la base unos segundos.
+    private const string Lenta = "with recursive c(x) as (select 1 union all select x + 1 from c where x < 15000000) ";
 
     public KNmRdepcTests(Servidor servidor)
     {
@@ -20,6 +27,13 @@ public class KNmRdepcTests : IClassFixture<Servidor>
         valores.CopyTo(pDataIN, 1);
         Assert.Equal(0, com.EjecutarSQL(pDataIN, out object filas, out string error));
         return (object[])filas;
+    }
+
+    // Cuánto espera el cliente cada respuesta; el canal es privado de KNmRdepc.
+    private static void Esperar(KNmRdepc com, double segundos)
+    {
+        object canal = typeof(KNmRdepc).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(com);
+        ((IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(segundos);
     }
 
     [Fact]
@@ -48,6 +62,13 @@ public class KNmRdepcTests : IClassFixture<Servidor>
         Assert.Equal(new object[] { new object[] { "Carlos Ruiz", 2500.5 } }, filas);
         Assert.Equal(1, com.EjecutarSQL(new object[] { "selec mal" }, out object datos, out string error));
         Assert.Contains("syntax error", error);
+
+        // La respuesta tarda más que la espera, con el servidor ya corriéndola: no se repite.
+        using KNmRdepc otra = servidor.Conectar();
+        Esperar(com, 1);
+        COMException ex = Assert.Throws<COMException>(() => com.EjecutarSQL(new object[] { Lenta + "insert into salidas (programa) select @p1 from c where x = 1", "LENTO" }, out datos, out error));
+        Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+        Assert.Equal(new object[] { new object[] { 1L } }, Filas(otra, "select count(*) from salidas where programa = @p1", "LENTO"));
     }
 
     [Fact]
@@ -93,6 +114,17 @@ public class KNmRdepcTests : IClassFixture<Servidor>
         parametros = "05";
         com.AS_Execute("empleados", "delete from empleados where empresa = @p1", ref parametros, ref owner);
         Assert.Empty(Filas(com, "select id from empleados where empresa = @p1", "05"));
+
+        // Otra sesión ocupa la base y la respuesta tarda más que la espera: el delta no se reenvía.
+        using KNmRdepc otra = servidor.Conectar();
+        Task ocupada = Task.Run(() => Filas(otra, Lenta + "select max(x) from c"));
+        Thread.Sleep(500);
+        Esperar(com, 1);
+        delta = new object[] { new object[] { "programa" }, new object[] { "APLICADO" } };
+        COMException ex = Assert.Throws<COMException>(() => com.AS_ApplyUpdates("salidas", delta, 0, out errores, ref owner));
+        Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+        ocupada.Wait();
+        Assert.Equal(new object[] { new object[] { 1L } }, Filas(otra, "select count(*) from salidas where programa = @p1", "APLICADO"));
     }
 
     [Fact]

@@ -4,6 +4,7 @@ namespace AppServer
 {
     using System;
     using System.IO;
+    using System.Reflection;
     using System.Runtime.Serialization;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
@@ -25,11 +26,24 @@ namespace AppServer
             }
             host.Open();
             ((ChannelDispatcher)host.ChannelDispatchers[0]).ErrorHandlers.Add(new Errores());
+            IChannelListener escucha = ((ChannelDispatcher)host.ChannelDispatchers[0]).Listener;
+            object tcp = escucha.GetType().GetField("inner_listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(escucha);
+            tcp.GetType().GetField("accepted_channels", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tcp, new Aceptados());
             Console.WriteLine("AppServer escuchando en " + punto.Address);
             while (Console.ReadLine() != null)
             {
             }
             host.Close();
+        }
+    }
+
+    // Before it takes a new connection, Mono's TCP listener asks each channel it has accepted for its
+    // remote end; for a connection that the client has cut (a call that timed out) that throws, and the
+    // new connection is lost. The list serves only checks of that kind, so here it keeps no channel.
+    public class Aceptados : System.Collections.Generic.SynchronizedCollection<IDuplexSessionChannel>
+    {
+        protected override void InsertItem(int index, IDuplexSessionChannel item)
+        {
         }
     }
 
