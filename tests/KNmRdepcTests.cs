@@ -95,7 +95,7 @@ public class KNmRdepcTests : IClassFixture<Servidor>
     }
 
     [Fact]
-    public void EscribeDatosDelProveedor()
+    public async Task EscribeDatosDelProveedor()
     {
         using KNmRdepc com = servidor.Conectar();
         object parametros = new object[] { 50, "05", "Uno", 10 };
@@ -123,7 +123,7 @@ public class KNmRdepcTests : IClassFixture<Servidor>
         delta = new object[] { new object[] { "programa" }, new object[] { "APLICADO" } };
         COMException ex = Assert.Throws<COMException>(() => com.AS_ApplyUpdates("salidas", delta, 0, out errores, ref owner));
         Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
-        ocupada.Wait();
+        await ocupada;
         Assert.Equal(new object[] { new object[] { 1L } }, Filas(otra, "select count(*) from salidas where programa = @p1", "APLICADO"));
     }
 
