@@ -25,8 +25,9 @@ namespace AppServer
                 operacion.Behaviors.Add(new Formato(operacion));
             }
             host.Open();
-            ((ChannelDispatcher)host.ChannelDispatchers[0]).ErrorHandlers.Add(new Errores());
-            IChannelListener escucha = ((ChannelDispatcher)host.ChannelDispatchers[0]).Listener;
+            ChannelDispatcher despachador = (ChannelDispatcher)host.ChannelDispatchers[0];
+            despachador.ErrorHandlers.Add(new Errores());
+            IChannelListener escucha = despachador.Listener;
             object tcp = escucha.GetType().GetField("inner_listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(escucha);
             tcp.GetType().GetField("accepted_channels", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tcp, new Aceptados());
             Console.WriteLine("AppServer escuchando en " + punto.Address);
