@@ -12,7 +12,7 @@ namespace KNmRdepcBD
     [System.Runtime.InteropServices.GuidAttribute("B4BCCC4E-9F96-4422-B469-7E0345453D92")]
     public interface IAppServerComClient
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -40,12 +40,12 @@ namespace KNmRdepcBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -288,15 +288,15 @@ namespace KNmRdepcBD
 
 
         #region InterfaceImplementation
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = (new ServiceWrapper<KNmRdepcBD.ServiceReference.IKNmRdepcWCF>(valueA, valueB)).Channel;
+            com = (new ServiceWrapper<KNmRdepcBD.ServiceReference.IKNmRdepcWCF>(pStServidor, pStPuerto)).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
