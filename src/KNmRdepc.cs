@@ -276,9 +276,9 @@ namespace KNmRdepcBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (TimeoutException te2)
+            catch (TimeoutException te)
             {
-                throw new System.Runtime.InteropServices.COMException(te2.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + this.Message);
             }
             catch (Exception ex)
             {
@@ -322,10 +322,10 @@ namespace KNmRdepcBD
                 p_txtError = ex.Message;
                 return 1;
             }
-            catch (TimeoutException te2)
+            catch (TimeoutException te)
             {
                 p_data_out = 0;
-                p_txtError = te2.Message;
+                p_txtError = te.Message;
                 return 1;
             }
             catch (Exception ex)
@@ -502,9 +502,9 @@ namespace KNmRdepcBD
         {
             try
             {
-                object[] newpDataIN1 = (object[])pDataIN;
+                object[] newpDataIN = (object[])pDataIN;
                 object[] data;
-                int retorno = com.EjecutarSQL(newpDataIN1, out data, out pStError);
+                int retorno = com.EjecutarSQL(newpDataIN, out data, out pStError);
                 pDataOUT = data;
                 return retorno;
             }
@@ -515,9 +515,9 @@ namespace KNmRdepcBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] newpDataIN2 = (object[])pDataIN;
+                object[] newpDataIN = (object[])pDataIN;
                 object[] data;
-                int retorno = com.EjecutarSQL(newpDataIN2, out data, out pStError);
+                int retorno = com.EjecutarSQL(newpDataIN, out data, out pStError);
                 pDataOUT = data;
                 return retorno;
             }
