@@ -306,9 +306,8 @@ namespace KNmRdepcBD
 
                 g_data_in = p_data_in;
 
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
-                int retorno = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int retorno = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return retorno;
             }
@@ -375,8 +374,7 @@ namespace KNmRdepcBD
         public System.DateTime BuscarFechaServidor() {
             try
             {
-                System.DateTime retorno = com.BuscarFechaServidor();
-                return retorno;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -423,9 +421,8 @@ namespace KNmRdepcBD
         {
             try
             {
-                object[] newpArrPrograma = (object[])pArrPrograma;
                 object[] data;
-                com.BuscarPathProgramaArreglo(newpArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data);
                 pDataOUT = data;
             }
             catch (FaultException ex)
@@ -450,9 +447,7 @@ namespace KNmRdepcBD
         {
             try
             {
-                object[] newpDataIN = (object[])pDataIN;
-                int retorno = com.GenerarRMT(newpDataIN);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -476,8 +471,7 @@ namespace KNmRdepcBD
         {
             try
             {
-                object[] newpDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(newpDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -502,9 +496,8 @@ namespace KNmRdepcBD
         {
             try
             {
-                object[] newpDataIN = (object[])pDataIN;
                 object[] data;
-                int retorno = com.EjecutarSQL(newpDataIN, out data, out pStError);
+                int retorno = com.EjecutarSQL((object[])pDataIN, out data, out pStError);
                 pDataOUT = data;
                 return retorno;
             }
@@ -515,9 +508,8 @@ namespace KNmRdepcBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] newpDataIN = (object[])pDataIN;
                 object[] data;
-                int retorno = com.EjecutarSQL(newpDataIN, out data, out pStError);
+                int retorno = com.EjecutarSQL((object[])pDataIN, out data, out pStError);
                 pDataOUT = data;
                 return retorno;
             }
